@@ -31,7 +31,8 @@ public static class Program
 		string line;
 		while (!Application.quitRequested && (line = Console.ReadLine()) != null)
 		{
-			if (line.Trim().Length == 0 || line.StartsWith("#"))
+			line = line.Split('#')[0].Trim();
+			if (line.Length == 0)
 				continue;
 			Console.WriteLine("> " + line);
 			try
@@ -98,7 +99,7 @@ public static class Program
 				Look();
 				return false;
 			default:
-				throw new ArgumentException("unknown command; " + Usage);
+				throw new ArgumentException("unknown command " + words[0]);
 		}
 	}
 
