@@ -11,14 +11,19 @@ public static class IAP
 
 	public static void purchaseConsumableProduct(string productId, Action<bool, string> completion)
 	{
-		Debug.Log("Store: buy " + productId + (answerPaid ? ": paid" : ": not paid"));
-		completion(answerPaid, productId);
+		Purchase("consumable", productId, completion);
 	}
 
 	public static void purchaseNonconsumableProduct(string productId, Action<bool, string> completion)
 	{
 		if (answerPaid && !owned.Contains(productId)) owned.Add(productId);
-		purchaseConsumableProduct(productId, completion);
+		Purchase("non-consumable", productId, completion);
+	}
+
+	static void Purchase(string kind, string productId, Action<bool, string> completion)
+	{
+		Debug.Log("Store: buy " + kind + " " + productId + (answerPaid ? ": paid" : ": not paid"));
+		completion(answerPaid, productId);
 	}
 
 	/// <summary>Hands back each non-consumable product bought before.</summary>
