@@ -100,7 +100,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public float distance { get; internal set; }
 	}
 
 	public static class Physics
@@ -123,14 +122,14 @@ namespace UnityEngine
 			foreach (Collider c in Colliders(layerMask))
 			{
 				Vector3 center = c.transform.position;
-				float best = float.MaxValue, along = 0;
+				float best = float.MaxValue;
 				foreach (Vector3 start in new[] { point1, point2 })
 				{
 					float t = Mathf.Clamp(Vector3.Dot(center - start, dir), 0, maxDistance);
 					float d = Vector3.Distance(center, start + dir * t);
-					if (d < best) { best = d; along = t; }
+					best = Math.Min(best, d);
 				}
-				if (best <= radius + c.radius) hits.Add(new RaycastHit { collider = c, distance = along });
+				if (best <= radius + c.radius) hits.Add(new RaycastHit { collider = c });
 			}
 			return hits.ToArray();
 		}
