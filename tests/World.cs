@@ -42,14 +42,7 @@ static class World
 	public static void MainMenu()
 	{
 		IAP.answerPaid = false;
-		for (int car = 0; car < game.cars; car++)
-		{
-			game.levelsUnlocked[car] = new int[game.levels];
-			game.levelsUnlocked[car][0] = 1;
-			game.levelScores[car] = new int[game.levels];
-			game.levelStars[car] = new int[game.levels];
-			game.levelTimes[car] = new float[game.levels];
-		}
+		PlayerLoop.Call(game, "Awake");
 		game.selectedCar = 0;
 		game.selectedMode = GameManager.GameModes.normal;
 		game.crashProtectionsFromMode = 0;
