@@ -80,6 +80,7 @@ public class CamSmoothFollow : MonoBehaviour
 	private float shake_intensity;
 
 	private float defaultFOV;
+	private IEnumerator fovChange;
 
 	private bool gameEnded;
 	private GameOverCameraTypes gameOverCameraType;
@@ -113,6 +114,13 @@ public class CamSmoothFollow : MonoBehaviour
         defaultHeightDamping = heightDamping;
         defaultRotationDamping = rotationDamping;
 		defaultMinHeight = minHeight;
+		currentHeight = transform.position.y;
+	}
+
+	private void OnDestroy() {
+		GameManager.OnGameStart -= OnGameStart;
+		GameManager.OnGameEnd -= OnGameEnd;
+		GameManager.OnResumeFromContinue -= OnResumeFromContinue;
 	}
 
 	private void OnGameStart() {
@@ -146,8 +154,8 @@ public class CamSmoothFollow : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Uses currentRotation and currentHeight from the last MagicCamera call. The top camera is
-	/// left where it is.
+	/// Uses currentRotation and currentHeight from the last MagicCamera call; before the first
+	/// one, the height is the camera's own. The top camera is left where it is.
 	/// </summary>
 	public void ResetCameraPosition() {
 		if (VehicleManager.instance.vehicleType != VehicleManager.VehicleTypes.planes) {
@@ -335,20 +343,22 @@ public class CamSmoothFollow : MonoBehaviour
 	}
 
 	public void ResetFov(float duration) {
+		if (fovChange != null) StopCoroutine(fovChange);
 		if (duration == 0) {
 			Camera.main.fieldOfView = defaultFOV;
 		}
 		else {
-			StartCoroutine(ChangeFovCoroutine(defaultFOV, duration));
+			StartCoroutine(fovChange = ChangeFovCoroutine(defaultFOV, duration));
 		}
 	}
 
 	public void ChangeFov(float to, float duration) {
+		if (fovChange != null) StopCoroutine(fovChange);
 		if (duration == 0) {
 			Camera.main.fieldOfView = to;
 		}
 		else {
-			StartCoroutine(ChangeFovCoroutine(to, duration));
+			StartCoroutine(fovChange = ChangeFovCoroutine(to, duration));
 		}
 	}
 

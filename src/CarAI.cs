@@ -78,6 +78,14 @@ public class CarAI : MonoBehaviour {
 		startRotation = transform.rotation;						//get cars initial rotation
 	}
 
+	private void OnDestroy() {
+		GameManager.OnGameStart -= OnGameStart;
+		GameManager.OnPause -= OnPause;
+		GameManager.OnResume -= OnResume;
+		GameManager.OnShowContinue -= OnShowContinue;
+		GameManager.OnResumeFromContinue -= OnResumeFromContinue;
+	}
+
 	void OnResumeFromContinue() {
 		engineSound.Play();
 	}
@@ -181,8 +189,10 @@ public class CarAI : MonoBehaviour {
 				slowDown = true;															//this game object should be slowed down now
 				// Each collider the mask returns must have a Rigidbody on the same GameObject for
 				// this velocity read.
-				speed = Mathf.Lerp(speed, colliders[i].gameObject.GetComponent<Rigidbody>().velocity.magnitude, Time.smoothDeltaTime * decelerationSpeed);	//car is decelerated towards the speed of car in front of it
-				speed = Mathf.Clamp(speed,2,float.PositiveInfinity);					//this part is equivalent to "SpeedUp() method of CarHitAI class"
+				if (!speedLockOn) {														//an immobilized car keeps its locked speed
+					speed = Mathf.Lerp(speed, colliders[i].gameObject.GetComponent<Rigidbody>().velocity.magnitude, Time.smoothDeltaTime * decelerationSpeed);	//car is decelerated towards the speed of car in front of it
+					speed = Mathf.Clamp(speed,2,float.PositiveInfinity);					//this part is equivalent to "SpeedUp() method of CarHitAI class"
+				}
 				if (!haltOvertake){														//if carAI is not busy overtaking another car
 					// Started by name so StopCoroutine by name can reach it; haltOvertake blocks a
 					// second overtake for its 2 seconds.

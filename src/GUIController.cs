@@ -63,6 +63,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 
     delegate void VoidDelegate();
     VoidDelegate backAction;
+    VoidDelegate backActionBeforeSettings;
     bool adForContinue;
     #region GUI PARKING
     public GameObject progressBar;
@@ -278,6 +279,7 @@ public class GUIController : SingletonBehaviour<GUIController>
         DisableAll();
         panelSettings.SetActive(true);
         AnimatePanel(panelSettings);
+        backActionBeforeSettings = backAction;
         backAction = LeaveSettings;
     }
 
@@ -286,6 +288,7 @@ public class GUIController : SingletonBehaviour<GUIController>
         DisableAll();
         currentMenu.SetActive(true);
         AnimatePanel(currentMenu);
+        backAction = backActionBeforeSettings;
     }
 
     public void EnterLevels()

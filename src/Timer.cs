@@ -28,6 +28,11 @@ public class Timer : MonoBehaviour
 		GameManager.OnGameStart += OnGameStart;
 	}
 
+	void OnDestroy()
+	{
+		GameManager.OnGameStart -= OnGameStart;
+	}
+
 	void Start()
 	{
 		SingletonBehaviour<GUIController>.instance.timer = this;

@@ -25,6 +25,11 @@ public class TouchSteering : SingletonBehaviour<TouchSteering>
 		GameManager.OnGameStart += OnGameStart;
 	}
 
+	void OnDestroy()
+	{
+		GameManager.OnGameStart -= OnGameStart;
+	}
+
 	void OnGameStart()
 	{
 		steeringEnabled = false;

@@ -108,6 +108,13 @@ public class WorldTests
 	[Fact]
 	public void TrafficDrivesThePathFasterOnStraightsAndCanStartImmobilized()
 	{
+		GameObject removed = new GameObject("Removed Car");
+		removed.AddComponent<Rigidbody>();
+		CarAI removedCar = removed.AddComponent<CarAI>();
+		removedCar.enabled = false;
+		removedCar.engineSound = removed.AddComponent<AudioSource>();
+		Frame();
+		UnityEngine.Object.Destroy(removed);
 		Play(1);
 		CarAI car = scene.cars[0];
 		Near(new Vector3(60, 0, 100), car.transform.position, 1);
@@ -121,8 +128,12 @@ public class WorldTests
 		MainMenu();
 		game.carAIStart = CarLevelSetup.CarAIStart.Immobilized;
 		SelectLevel(0);
+		CarAI ahead = scene.cars[1];
+		ahead.enabled = false;
+		ahead.transform.position = car.transform.position + car.transform.forward * 3;
 		Wait(2.5f);
 		Assert.Equal(new Vector3(60, 0, 100), car.transform.position);
+		ahead.transform.position = new Vector3(60, 0, 200);
 		Wait(1);
 		Assert.True(car.transform.position.z > 101);
 	}
