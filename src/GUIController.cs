@@ -535,9 +535,9 @@ public class GUIController : SingletonBehaviour<GUIController>
                 summaryScore.text = SingletonBehaviour<GameManager>.instance.levelScores[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel].ToString();
                 // Times are shown as mm:ss from the seconds part only; 125.7 s becomes "02:05",
                 // and hours are dropped.
-                summaryBestTime.text = TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
-                summaryTime.text = TimeSpan.FromSeconds((double)timer.guiTime).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds((double)timer.guiTime).Seconds.ToString("00");
-                summaryTargetTime.text = TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
+                summaryBestTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
+                summaryTime.text = TimeSpan.FromSeconds(timer.guiTime).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(timer.guiTime).Seconds.ToString("00");
+                summaryTargetTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
                 // Reads the level index as is, so level 0 shows as "MISSION 0".
                 summaryLevel.text = "MISSION " + SingletonBehaviour<GameManager>.instance.currentLevel;
 
@@ -558,8 +558,8 @@ public class GUIController : SingletonBehaviour<GUIController>
             else
             {
                 currentMenu = panelSummaryFailed;
-                summaryFailedBestTime.text = TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
-                summaryFailedTargetTime.text = TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds((double)SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
+                summaryFailedBestTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
+                summaryFailedTargetTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
                 summaryFailedLevel.text = "MISSION " + SingletonBehaviour<GameManager>.instance.currentLevel;
                 panelSummaryFailed.SetActive(true);
                 AnimatePanel(panelSummaryFailed);

@@ -39,11 +39,11 @@ public class ShopButtons : MonoBehaviour
         // non-consumable.
         if (product == PluginsConfiguration.ShopItems.unlockLevel)
         {
-            IAP.purchaseConsumableProduct(PluginsConfiguration.shopProductsAndroid[product], new System.Action<bool, string>(OnPurchaseCompleted));
+            IAP.purchaseConsumableProduct(PluginsConfiguration.shopProductsAndroid[product], OnPurchaseCompleted);
         }
         else
         {
-            IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsAndroid[product], new System.Action<bool, string>(OnPurchaseCompleted));
+            IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsAndroid[product], OnPurchaseCompleted);
         }
 	}
 
