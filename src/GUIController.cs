@@ -105,7 +105,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 		DisableAll();
 
 		#region GUI PARKING
-		if (SingletonBehaviour<GameManager>.instance.inGame)
+		if (GameManager.instance.inGame)
 				DisableProgressBar();
 		#endregion
 
@@ -250,7 +250,7 @@ public class GUIController : SingletonBehaviour<GUIController>
         panelChooseRide.SetActive(true);
         AnimatePanel(panelChooseRide);
         currentMenu = panelChooseRide;
-        SingletonBehaviour<AdsManager>.instance.showAds(AdsManager.AdsPos.MainMenu);
+        AdsManager.instance.showAds(AdsManager.AdsPos.MainMenu);
 		// Back from the top menu quits the application.
 		backAction = Application.Quit;
     }
@@ -308,16 +308,16 @@ public class GUIController : SingletonBehaviour<GUIController>
     public void BackFromLevels()
     {
         DisableAll();
-        if (SingletonBehaviour<GameManager>.instance.inGame)
+        if (GameManager.instance.inGame)
         {
-            if (!SingletonBehaviour<GameManager>.instance.gameEnded)
+            if (!GameManager.instance.gameEnded)
             {
                 currentMenu = panelPause;     
                 panelPause.SetActive(true);
                 AnimatePanel(panelPause);
                 backAction = Resume;
             }
-            else if (SingletonBehaviour<GameManager>.instance.win)
+            else if (GameManager.instance.win)
             {
                 currentMenu = panelSummary;
                 panelSummary.SetActive(true);
@@ -351,13 +351,13 @@ public class GUIController : SingletonBehaviour<GUIController>
         // returns -1, which would throw when indexing the unlock table.
         int level = levels.IndexOf(levels.FirstOrDefault(i => i.parent == selected));
         // Unlock state is stored per car; a value of 1 means unlocked.
-        if(SingletonBehaviour<GameManager>.instance.levelsUnlocked[SingletonBehaviour<GameManager>.instance.selectedCar][level] == 1)
+        if(GameManager.instance.levelsUnlocked[GameManager.instance.selectedCar][level] == 1)
         {
-            SingletonBehaviour<GameManager>.instance.currentLevel = level;
+            GameManager.instance.currentLevel = level;
 
             if(multiplayerGame)
             {
-                if(SingletonBehaviour<GameManager>.instance.inGame)
+                if(GameManager.instance.inGame)
                 {
                     
                 }
@@ -365,7 +365,7 @@ public class GUIController : SingletonBehaviour<GUIController>
             else
             {
                 panelLevels.SetActive(false);
-                SingletonBehaviour<GameManager>.instance.StartGame();
+                GameManager.instance.StartGame();
             }
         }
         else
@@ -379,20 +379,20 @@ public class GUIController : SingletonBehaviour<GUIController>
         int nextLevel = 0;
 
         // On the last level the next level is the same one, so the button replays it.
-        if(SingletonBehaviour<GameManager>.instance.currentLevel < SingletonBehaviour<GameManager>.instance.levels - 1)
+        if(GameManager.instance.currentLevel < GameManager.instance.levels - 1)
         {
-            nextLevel = SingletonBehaviour<GameManager>.instance.currentLevel + 1;
+            nextLevel = GameManager.instance.currentLevel + 1;
         }
         else
         {
-            nextLevel = SingletonBehaviour<GameManager>.instance.currentLevel;
+            nextLevel = GameManager.instance.currentLevel;
         }
 
-        if(SingletonBehaviour<GameManager>.instance.levelsUnlocked[SingletonBehaviour<GameManager>.instance.selectedCar][nextLevel] == 1)
+        if(GameManager.instance.levelsUnlocked[GameManager.instance.selectedCar][nextLevel] == 1)
         {
-            SingletonBehaviour<GameManager>.instance.currentLevel = nextLevel;
+            GameManager.instance.currentLevel = nextLevel;
             DisableAll();
-            SingletonBehaviour<GameManager>.instance.StartGame();
+            GameManager.instance.StartGame();
         }
         else
         {
@@ -406,7 +406,7 @@ public class GUIController : SingletonBehaviour<GUIController>
         // is first asked to confirm.
         if(!panelSummaryFailed.activeSelf)
         {
-            IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsIOS[PluginsConfiguration.ShopItems.unlockLevel], delegate(bool succes, string s){ if(succes) { SingletonBehaviour<ShopController>.instance.ConsumeProduct(PluginsConfiguration.ShopItems.unlockLevel);} });
+            IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsIOS[PluginsConfiguration.ShopItems.unlockLevel], delegate(bool succes, string s){ if(succes) { ShopController.instance.ConsumeProduct(PluginsConfiguration.ShopItems.unlockLevel);} });
         }
         else
         {
@@ -419,7 +419,7 @@ public class GUIController : SingletonBehaviour<GUIController>
                 {
                     case MNDialogResult.YES:
                         
-						IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsIOS[PluginsConfiguration.ShopItems.unlockLevel], delegate(bool succes, string s){ if(succes) { SingletonBehaviour<ShopController>.instance.ConsumeProduct(PluginsConfiguration.ShopItems.unlockLevel);} });
+						IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsIOS[PluginsConfiguration.ShopItems.unlockLevel], delegate(bool succes, string s){ if(succes) { ShopController.instance.ConsumeProduct(PluginsConfiguration.ShopItems.unlockLevel);} });
                         break;
                     case MNDialogResult.NO:
                         Debug.Log("Nobuttonpressed");
@@ -442,15 +442,15 @@ public class GUIController : SingletonBehaviour<GUIController>
         // Starts at 1 because entry 0 has no lock, score or star widgets.
         for(int i = 1; i < levels.Count ; i++)
         {
-            if(SingletonBehaviour<GameManager>.instance.levelsUnlocked[SingletonBehaviour<GameManager>.instance.selectedCar][i] == 1)
+            if(GameManager.instance.levelsUnlocked[GameManager.instance.selectedCar][i] == 1)
             {
                 levels[i].lockSprite.SetActive(false);
-                levels[i].score.text = SingletonBehaviour<GameManager>.instance.levelScores[SingletonBehaviour<GameManager>.instance.selectedCar][i].ToString();
+                levels[i].score.text = GameManager.instance.levelScores[GameManager.instance.selectedCar][i].ToString();
                 for(int j = 0; j < levels[i].stars.Count ; j++)
                 {
                     // Shows as many stars as were earned: with 2 earned and 3 sprites, stars 0 and
                     // 1 are shown and star 2 is hidden.
-                    if(SingletonBehaviour<GameManager>.instance.levelStars[SingletonBehaviour<GameManager>.instance.selectedCar][i] > j)
+                    if(GameManager.instance.levelStars[GameManager.instance.selectedCar][i] > j)
                     {
                         levels[i].stars[j].enabled = true;
                     }
@@ -470,7 +470,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 
     public void Pause()
     {
-        SingletonBehaviour<GameManager>.instance.Pause();
+        GameManager.instance.Pause();
         // Set so panels opened from pause, such as settings, return here.
         currentMenu = panelPause;
         panelGame.SetActive(false);
@@ -481,7 +481,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 
     public void Resume()
     {
-        SingletonBehaviour<GameManager>.instance.Resume();
+        GameManager.instance.Resume();
         panelPause.SetActive(false);
         panelGame.SetActive(true);
         backAction = Pause;
@@ -501,7 +501,7 @@ public class GUIController : SingletonBehaviour<GUIController>
         {
             
         }
-        SingletonBehaviour<GameManager>.instance.inGame = false;
+        GameManager.instance.inGame = false;
         DisableAll();
         EnterChooseRide();
     }
@@ -510,12 +510,12 @@ public class GUIController : SingletonBehaviour<GUIController>
     {
         backAction = null;
         // A retry is ignored during a running multiplayer game.
-        if(SingletonBehaviour<GameManager>.instance.inGame && multiplayerGame)
+        if(GameManager.instance.inGame && multiplayerGame)
         {
             return;
         }
         DisableAll();
-        SingletonBehaviour<GameManager>.instance.StartGame();
+        GameManager.instance.StartGame();
     }
 
     public void GameOver(bool win)
@@ -532,14 +532,14 @@ public class GUIController : SingletonBehaviour<GUIController>
             if(win)
             {
                 currentMenu = panelSummary;
-                summaryScore.text = SingletonBehaviour<GameManager>.instance.levelScores[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel].ToString();
+                summaryScore.text = GameManager.instance.levelScores[GameManager.instance.selectedCar][GameManager.instance.currentLevel].ToString();
                 // Times are shown as mm:ss from the seconds part only; 125.7 s becomes "02:05",
                 // and hours are dropped.
-                summaryBestTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
+                summaryBestTime.text = TimeSpan.FromSeconds(GameManager.instance.levelTimes[GameManager.instance.selectedCar][GameManager.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(GameManager.instance.levelTimes[GameManager.instance.selectedCar][GameManager.instance.currentLevel]).Seconds.ToString("00");
                 summaryTime.text = TimeSpan.FromSeconds(timer.guiTime).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(timer.guiTime).Seconds.ToString("00");
-                summaryTargetTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
+                summaryTargetTime.text = TimeSpan.FromSeconds(GameManager.instance.targetTimes[GameManager.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(GameManager.instance.targetTimes[GameManager.instance.currentLevel]).Seconds.ToString("00");
                 // Reads the level index as is, so level 0 shows as "MISSION 0".
-                summaryLevel.text = "MISSION " + SingletonBehaviour<GameManager>.instance.currentLevel;
+                summaryLevel.text = "MISSION " + GameManager.instance.currentLevel;
 
                 // All stars are shown first, then those at or above the earned count are hidden; a
                 // score of 3 or more leaves every star visible.
@@ -558,9 +558,9 @@ public class GUIController : SingletonBehaviour<GUIController>
             else
             {
                 currentMenu = panelSummaryFailed;
-                summaryFailedBestTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.levelTimes[SingletonBehaviour<GameManager>.instance.selectedCar][SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
-                summaryFailedTargetTime.text = TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(SingletonBehaviour<GameManager>.instance.targetTimes[SingletonBehaviour<GameManager>.instance.currentLevel]).Seconds.ToString("00");
-                summaryFailedLevel.text = "MISSION " + SingletonBehaviour<GameManager>.instance.currentLevel;
+                summaryFailedBestTime.text = TimeSpan.FromSeconds(GameManager.instance.levelTimes[GameManager.instance.selectedCar][GameManager.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(GameManager.instance.levelTimes[GameManager.instance.selectedCar][GameManager.instance.currentLevel]).Seconds.ToString("00");
+                summaryFailedTargetTime.text = TimeSpan.FromSeconds(GameManager.instance.targetTimes[GameManager.instance.currentLevel]).Minutes.ToString("00") +	":" + TimeSpan.FromSeconds(GameManager.instance.targetTimes[GameManager.instance.currentLevel]).Seconds.ToString("00");
+                summaryFailedLevel.text = "MISSION " + GameManager.instance.currentLevel;
                 panelSummaryFailed.SetActive(true);
                 AnimatePanel(panelSummaryFailed);
             }
@@ -570,8 +570,8 @@ public class GUIController : SingletonBehaviour<GUIController>
     void ShowLevel()
     {
         bigLevel.transform.parent.gameObject.SetActive(true);
-        smallLevel.text = "LEVEL " + SingletonBehaviour<GameManager>.instance.currentLevel.ToString("00");
-        bigLevel.text = "LEVEL " + SingletonBehaviour<GameManager>.instance.currentLevel.ToString("00");
+        smallLevel.text = "LEVEL " + GameManager.instance.currentLevel.ToString("00");
+        bigLevel.text = "LEVEL " + GameManager.instance.currentLevel.ToString("00");
         // The big label stays for 2.5 s; touch steering is enabled only once it is hidden.
         Invoke("DelayedLevelHide", 2.5f);
     }
@@ -579,7 +579,7 @@ public class GUIController : SingletonBehaviour<GUIController>
     void DelayedLevelHide()
     {
         bigLevel.transform.parent.gameObject.SetActive(false);
-        SingletonBehaviour<TouchSteering>.instance.Enable();
+        TouchSteering.instance.Enable();
     }
 
     void OnGameStart()
@@ -591,7 +591,7 @@ public class GUIController : SingletonBehaviour<GUIController>
         backAction = Pause;
         panelGame.SetActive(true);
         // Level 0 is the tutorial level.
-        if(SingletonBehaviour<GameManager>.instance.currentLevel == 0)
+        if(GameManager.instance.currentLevel == 0)
             panelTutorial.SetActive(true);
 
 		#region GUI PARKING
@@ -602,7 +602,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 
 	public void RestorePruchases()
 	{
-		SingletonBehaviour<ShopController>.instance.RestorePurchases();
+		ShopController.instance.RestorePurchases();
 	}
 
     public void VideoNotAvailable(bool continueAd = false)
@@ -633,7 +633,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 
     public void ShowMoreGames()
     {
-        SingletonBehaviour<AdsManager>.instance.showAds(AdsManager.AdsPos.FreeGames);
+        AdsManager.instance.showAds(AdsManager.AdsPos.FreeGames);
     }
 
     public void CloseMoreGames()
@@ -659,7 +659,7 @@ public class GUIController : SingletonBehaviour<GUIController>
 
     public void CancelContinue()
     {
-        SingletonBehaviour<GameManager>.instance.GameOver(false);
+        GameManager.instance.GameOver(false);
     }
 
 
@@ -667,18 +667,18 @@ public class GUIController : SingletonBehaviour<GUIController>
     {
         // Baby and kids modes always continue for free; other modes use a mode protection first,
         // then a bought protection, and only then offer a purchase.
-        if(SingletonBehaviour<GameManager>.instance.selectedMode == GameManager.GameModes.baby || SingletonBehaviour<GameManager>.instance.selectedMode == GameManager.GameModes.kids)
+        if(GameManager.instance.selectedMode == GameManager.GameModes.baby || GameManager.instance.selectedMode == GameManager.GameModes.kids)
         {
-            SingletonBehaviour<GameManager>.instance.ResumeFromContinue();
+            GameManager.instance.ResumeFromContinue();
         }
-        else if(SingletonBehaviour<GameManager>.instance.crashProtectionsFromMode > 0)
+        else if(GameManager.instance.crashProtectionsFromMode > 0)
         {
-            SingletonBehaviour<GameManager>.instance.crashProtectionsFromMode--;
-            SingletonBehaviour<GameManager>.instance.ResumeFromContinue();
+            GameManager.instance.crashProtectionsFromMode--;
+            GameManager.instance.ResumeFromContinue();
         }
-        else if(SingletonBehaviour<GameManager>.instance.crashProtectionBought == true)
+        else if(GameManager.instance.crashProtectionBought == true)
         {
-            SingletonBehaviour<GameManager>.instance.ResumeFromContinue();
+            GameManager.instance.ResumeFromContinue();
         }
         else
         {
@@ -696,7 +696,7 @@ public class GUIController : SingletonBehaviour<GUIController>
                 case MNDialogResult.YES:
                     // On success the panels are cleared and ShowContinue runs, which ends the game
                     // as a loss.
-                    IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsIOS[PluginsConfiguration.ShopItems.protection], delegate(bool succes, string s){ if(succes) { DisableAll(); ShowContinue(); SingletonBehaviour<ShopController>.instance.ConsumeProduct(PluginsConfiguration.ShopItems.protection);} });
+                    IAP.purchaseNonconsumableProduct(PluginsConfiguration.shopProductsIOS[PluginsConfiguration.ShopItems.protection], delegate(bool succes, string s){ if(succes) { DisableAll(); ShowContinue(); ShopController.instance.ConsumeProduct(PluginsConfiguration.ShopItems.protection);} });
                     break;
                 case MNDialogResult.NO:
                     Debug.Log("Nobuttonpressed");
@@ -721,14 +721,14 @@ public class GUIController : SingletonBehaviour<GUIController>
 
     public void ResumeFromContinue()
     {
-        SingletonBehaviour<VehicleManager>.instance.currentVehicle.Stop();
-        SingletonBehaviour<VehicleManager>.instance.currentVehicle.ResumeFromContinue();
+        VehicleManager.instance.currentVehicle.Stop();
+        VehicleManager.instance.currentVehicle.ResumeFromContinue();
         // Restores normal speed in case the game was paused while the continue prompt was up.
         Time.timeScale = 1;
         panelContinue.SetActive(false);
         panelBuyContinue.SetActive(false);
         panelGame.SetActive(true);
-        SingletonBehaviour<VehicleManager>.instance.currentVehicle.SoundOn();
+        VehicleManager.instance.currentVehicle.SoundOn();
         backAction = Pause;
     }
 
@@ -770,18 +770,18 @@ public class GUIController : SingletonBehaviour<GUIController>
     public void SensitivityUp()
     {
         // Sensitivity is kept between 0 and 10 inclusive.
-        if(SingletonBehaviour<GameManager>.instance.settings.sensitivity < 10)
+        if(GameManager.instance.settings.sensitivity < 10)
         {
-            SingletonBehaviour<GameManager>.instance.settings.sensitivity++;
+            GameManager.instance.settings.sensitivity++;
             UpdateSensitivityGrid();
         }
     }
 
     public void SensitivityDown()
     {
-        if(SingletonBehaviour<GameManager>.instance.settings.sensitivity > 0)
+        if(GameManager.instance.settings.sensitivity > 0)
         {
-            SingletonBehaviour<GameManager>.instance.settings.sensitivity--;
+            GameManager.instance.settings.sensitivity--;
             UpdateSensitivityGrid();
         }
     }

@@ -109,7 +109,7 @@ public class GameManager : SingletonBehaviour<GameManager>
 		this.win = win;
 		if (win)
 		{
-			Timer timer = SingletonBehaviour<GUIController>.instance.timer;
+			Timer timer = GUIController.instance.timer;
 			int score = timer.score;
 			if (levelTimes[selectedCar][currentLevel] == 0 || timer.guiTime < levelTimes[selectedCar][currentLevel])
 				levelTimes[selectedCar][currentLevel] = timer.guiTime;

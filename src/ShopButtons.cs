@@ -50,6 +50,6 @@ public class ShopButtons : MonoBehaviour
 	private void OnPurchaseCompleted(bool succeded, string product)
 	{
 		if(succeded)
-			SingletonBehaviour<ShopController>.instance.ConsumeProduct(product);
+			ShopController.instance.ConsumeProduct(product);
 	}
 }

@@ -11,14 +11,14 @@ public class ShopController : SingletonBehaviour<ShopController>
 		switch (product)
 		{
 		  case PluginsConfiguration.ShopItems.unlockLevel:
-			foreach (int[] carLevels in SingletonBehaviour<GameManager>.instance.levelsUnlocked)
+			foreach (int[] carLevels in GameManager.instance.levelsUnlocked)
 			{
 				for (int i = 0; i < carLevels.Length; i++)
 					carLevels[i] = 1;
 			}
 			break;
 		  case PluginsConfiguration.ShopItems.protection:
-			SingletonBehaviour<GameManager>.instance.crashProtectionBought = true;
+			GameManager.instance.crashProtectionBought = true;
 			break;
 		}
 	}

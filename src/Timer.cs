@@ -35,7 +35,7 @@ public class Timer : MonoBehaviour
 
 	void Start()
 	{
-		SingletonBehaviour<GUIController>.instance.timer = this;
+		GUIController.instance.timer = this;
 	}
 
 	void OnGameStart()

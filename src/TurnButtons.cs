@@ -19,10 +19,10 @@ public class TurnButtons : MonoBehaviour
 		switch(turnDirection)
 		{
 		  case TurnDirections.left:
-			SingletonBehaviour<TouchSteering>.instance.turnLeft = pressed;
+			TouchSteering.instance.turnLeft = pressed;
 			break;
 		  case TurnDirections.right:
-				SingletonBehaviour<TouchSteering>.instance.turnRight = pressed;
+				TouchSteering.instance.turnRight = pressed;
 			break;
 		}
 	}
