@@ -51,9 +51,9 @@ public class CamSmoothFollow : MonoBehaviour
 	private Renderer tmpRenderer;
 
 	/// <summary>
-	/// This is a layer index, not a mask; it is shifted into a mask in the capsule cast.
+	/// A layer index; it is shifted into a mask in the capsule cast.
 	/// </summary>
-	private int layerMask
+	private int obstacleLayer
 	{
 		get
 		{
@@ -215,7 +215,7 @@ public class CamSmoothFollow : MonoBehaviour
 		p1 = target.position + transform.up*0.5f;
 		p2 = target.position + transform.up*0.5f;
 		
-		hits = Physics.CapsuleCastAll (p1, p2, capsuleSize, rayDirection, rayDistance, 1 << layerMask);
+		hits = Physics.CapsuleCastAll (p1, p2, capsuleSize, rayDirection, rayDistance, 1 << obstacleLayer);
 		
 		if(renderVolume)
 		  RenderVolume(p1, p2, capsuleSize, rayDirection, rayDistance);
@@ -234,9 +234,9 @@ public class CamSmoothFollow : MonoBehaviour
 		}
 		// Renderers hit last frame but not this one get the default shader back; those hit in both
 		// stay transparent.
-		var s = lastObstructedObjects.Where(r => !obstructedObjects.Contains(r)).ToList();
-		foreach(Renderer views in s){
-			foreach(Material m in views.materials)
+		var noLongerObstructed = lastObstructedObjects.Where(r => !obstructedObjects.Contains(r)).ToList();
+		foreach(Renderer cleared in noLongerObstructed){
+			foreach(Material m in cleared.materials)
 				m.shader = defaultShader;
 		}
 	}
